@@ -1,3 +1,5 @@
+using System.Configuration;
+
 namespace elverio
 {
     /// <summary>
@@ -17,6 +19,9 @@ namespace elverio
         public static bool 导出 = false;
         public static int 数量 = 100;
         public static int 次数 = 100;
+
+        //检测服务器地址 在 App.config 的 appSettings 中设置
+        public static string 服务器 = ConfigurationManager.AppSettings["服务器"];
 
         //左侧导航的网页
         public static string 会员介绍 = "https://www.domaincheck.example/liebiao/hyjs.php";

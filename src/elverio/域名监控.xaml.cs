@@ -299,7 +299,7 @@ namespace elverio
                     return;
                 }
 
-                IPEndPoint ip = new IPEndPoint(IPAddress.Parse("203.0.113.10"), 88);
+                IPEndPoint ip = new IPEndPoint(IPAddress.Parse(Global.服务器), 88);
                 //创建客户端Socket，获得远程ip和端口号
                 Socket sockClient = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 try

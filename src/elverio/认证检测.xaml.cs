@@ -297,7 +297,7 @@ namespace elverio
                 return;
             }
 
-            IPEndPoint pint = new IPEndPoint(IPAddress.Parse("203.0.113.10"), 88);
+            IPEndPoint pint = new IPEndPoint(IPAddress.Parse(Global.服务器), 88);
             Socket sockClient = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
             try
