@@ -29,5 +29,10 @@ public class 服务测试
         Assert.Equal("正常", 解析(client.WX("", "http://baidu.com")).GetProperty("Text").GetString());
         Assert.Equal("null", client.ICP("wrongkey", "baidu.com"));
         Assert.Equal("null", client.WX("wrongkey", "http://baidu.com"));
+
+        JsonElement 版本 = 解析(client.GetVersion());
+        Assert.Equal("1.0.0.0", 版本.GetProperty("版本").GetString());
+        Assert.False(版本.GetProperty("强制").GetBoolean());
+        Assert.Equal("http://localhost:8080/UpdateFileClient.exe", 版本.GetProperty("地址").GetString());
     }
 }

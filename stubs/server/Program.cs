@@ -1,7 +1,8 @@
 // 替身服务器：代替这里拿不到的两个服务器。
-// 1. 程序的网络服务 http://localhost:8080/api.asmx（SOAP 1.1：IsLogin、GetUser、ICP、WX）；
+// 1. 程序的网络服务 http://localhost:8080/api.asmx（SOAP 1.1：IsLogin、GetUser、ICP、WX、GetVersion），
+//    和更新文件 http://localhost:8080/UpdateFileClient.exe（放在本目录时才有）；
 // 2. 检测服务器 TCP 88 端口：请求为 0 字节加 UTF-8 域名，回答为 0 字节加 ASCII 数字代码。
-// 回答来自旁边的数据文件，字段以 ---- 分隔：users.txt、icp.txt、wx.txt、qq.txt。
+// 回答来自旁边的数据文件，字段以 ---- 分隔：users.txt、icp.txt、wx.txt、qq.txt、version.txt。
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -62,6 +63,14 @@ public static class 替身服务器
     {
         using (c.Response)
         {
+            string 更新文件 = Path.Combine(目录, "UpdateFileClient.exe");
+            if (c.Request.Url.AbsolutePath == "/UpdateFileClient.exe" && File.Exists(更新文件))
+            {
+                using FileStream f = File.OpenRead(更新文件);
+                c.Response.ContentLength64 = f.Length;
+                f.CopyTo(c.Response.OutputStream);
+                return;
+            }
             if (c.Request.HttpMethod != "POST" || c.Request.Url.AbsolutePath != "/api.asmx")
             {
                 c.Response.StatusCode = 404;
@@ -76,6 +85,7 @@ public static class 替身服务器
                 "GetUser" => 用户表(参数("name")),
                 "ICP" => 密钥有效(参数("key")) ? ICP(参数("domain")) : "null",
                 "WX" => 密钥有效(参数("key")) ? WX(参数("url")) : "null",
+                "GetVersion" => 版本(),
                 _ => null
             };
             if (结果 == null)
@@ -145,6 +155,13 @@ public static class 替身服务器
         string 域名 = url.Replace("http://", "").Split('/')[0];
         bool 屏蔽 = 数据("wx.txt").Any(r => r[0] == 域名);
         return JsonSerializer.Serialize(new { Text = 屏蔽 ? "屏蔽" : "正常" });
+    }
+
+    // version.txt：版本----说明----强制（是 或 否）
+    static string 版本()
+    {
+        string[] v = 数据("version.txt")[0];
+        return JsonSerializer.Serialize(new { 版本 = v[0], 说明 = v[1], 强制 = v[2] == "是", 地址 = "http://localhost:8080/UpdateFileClient.exe" });
     }
 
     // qq.txt：域名----代码（1 已报毒 2 非官方 3 大V） 其他域名为 0

@@ -25,6 +25,10 @@ namespace elverio.ServiceApi
         [OperationContract(Action = "http://tempuri.org/WX", ReplyAction = "*")]
         [XmlSerializerFormat]
         string WX(string key, string url);
+
+        [OperationContract(Action = "http://tempuri.org/GetVersion", ReplyAction = "*")]
+        [XmlSerializerFormat]
+        string GetVersion();
     }
 
     /// <summary>
@@ -58,6 +62,11 @@ namespace elverio.ServiceApi
         public string WX(string key, string url)
         {
             return Channel.WX(key, url);
+        }
+
+        public string GetVersion()
+        {
+            return Channel.GetVersion();
         }
     }
 }
