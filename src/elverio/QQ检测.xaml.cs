@@ -449,7 +449,7 @@ namespace elverio
                                     DataTable.Rows[i][2] = "非官方";
                                     break;
                                 case 3:
-                                    _已拦截.Add(path);
+                                    _未拦截.Add(path);
                                     DataTable.Rows[i][2] = "正常";
                                     break;
                                 default:

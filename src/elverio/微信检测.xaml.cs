@@ -383,7 +383,7 @@ namespace elverio
                                 return;
                             }
                         }
-
+                        运行锁 = false;
                     });
                     th.IsBackground = true;
                     th.Start();

@@ -451,7 +451,7 @@ namespace elverio
                         DataTable.Rows[i][4] = "未备案";
                     }
                 }
-
+                运行锁 = false;
             });
 
             thread.IsBackground = true;
