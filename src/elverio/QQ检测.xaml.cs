@@ -214,7 +214,8 @@ namespace elverio
             {
                 this.paragraph.Inlines.Clear();
                 this.paragraph.Inlines.Add(new Run("您是未注册用户 每天只能查询100条") { Foreground = Brushes.White });
-                this.RichTextBox.Document.Blocks.Add(paragraph);
+                if (!this.RichTextBox.Document.Blocks.Contains(paragraph))
+                    this.RichTextBox.Document.Blocks.Add(paragraph);
             }
 
 
@@ -225,7 +226,8 @@ namespace elverio
             this.paragraph1.Inlines.Add(new Run("      已拦截（") { Foreground = Brushes.Blue });
             this.paragraph1.Inlines.Add(new Run(_已拦截.Count.ToString()) { Foreground = Brushes.Red });
             this.paragraph1.Inlines.Add(new Run(")") { Foreground = Brushes.Blue });
-            this.RichTextBox1.Document.Blocks.Add(paragraph1);
+            if (!this.RichTextBox1.Document.Blocks.Contains(paragraph1))
+                this.RichTextBox1.Document.Blocks.Add(paragraph1);
         }
 
         private void 左侧导航事件(object sender, RoutedEventArgs e)
@@ -297,6 +299,7 @@ namespace elverio
                                 }
                             }
                         }
+                        sr.Close();
 
                     }
                     //将 DataTable 作为列表的Source
@@ -398,7 +401,7 @@ namespace elverio
                 else{
                     for (; i < DataTable.Rows.Count; i++)
                     {
-                        DataTable.Rows[i][2] = "正在查询";
+                        this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = "正在查询"));
                         //发送消息
                         string path = DataTable.Rows[i]["域名列表"].ToString();
 
@@ -421,6 +424,7 @@ namespace elverio
                         try
                         {
                             count = sockClient.Receive(buffer);
+                            if (count == 0) throw new SocketException((int)SocketError.Disconnecting); //服务器关闭了连接
                         }
                         catch (SocketException ex)
                         {
@@ -434,27 +438,31 @@ namespace elverio
                             string str = Encoding.UTF8.GetString(buffer, 1, count - 1);
                             Console.WriteLine(str);
 
-                            switch (Convert.ToInt32(str))
+                            // 列表视图绑定着表格 导出读着列表 都在UI线程中改
+                            this.Dispatcher.Invoke(new Action(() =>
                             {
-                                case 0:
-                                    _未拦截.Add(path);
-                                    DataTable.Rows[i][2] = "正常";
-                                    break;
-                                case 1:
-                                    _已拦截.Add(path);
-                                    DataTable.Rows[i][2] = "已报毒";
-                                    break;
-                                case 2:
-                                    _已拦截.Add(path);
-                                    DataTable.Rows[i][2] = "非官方";
-                                    break;
-                                case 3:
-                                    _未拦截.Add(path);
-                                    DataTable.Rows[i][2] = "正常";
-                                    break;
-                                default:
-                                    break;
-                            }
+                                switch (Convert.ToInt32(str))
+                                {
+                                    case 0:
+                                        _未拦截.Add(path);
+                                        DataTable.Rows[i][2] = "正常";
+                                        break;
+                                    case 1:
+                                        _已拦截.Add(path);
+                                        DataTable.Rows[i][2] = "已报毒";
+                                        break;
+                                    case 2:
+                                        _已拦截.Add(path);
+                                        DataTable.Rows[i][2] = "非官方";
+                                        break;
+                                    case 3:
+                                        _未拦截.Add(path);
+                                        DataTable.Rows[i][2] = "正常";
+                                        break;
+                                    default:
+                                        break;
+                                }
+                            }));
                         }
 
                         Action action = Bind;

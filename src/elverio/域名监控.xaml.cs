@@ -219,6 +219,7 @@ namespace elverio
                                 break;
                             }
                         }
+                        stream.Close();
                     }
                     listView1.ItemsSource = DataTable.DefaultView;
                     break;
@@ -309,6 +310,8 @@ namespace elverio
                 catch (SocketException ex)
                 {
                     MessageBox.Show("无法与服务器建立连接" + ex, "域名拦截检测 系统提示");
+                    运行锁 = false;
+                    开始检测.Content = "开始检测";
                     return;
                 }
 
@@ -339,16 +342,16 @@ namespace elverio
                                     return;
                                 }
                                 {
-                                    DataTable.Rows[i][2] = "正在检测...";
+                                    this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = "正在检测..."));
                                     string url = DataTable.Rows[i]["域名列表"].ToString();
                                     string str = client.WX(Global.Key, "http://" + url);
                                     JObject stu = JsonConvert.DeserializeObject(str) as JObject;
                                     string txt = stu["Text"].ToString();
-                                    DataTable.Rows[i][2] = txt;
+                                    this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = txt));
                                 }
 
                                 //腾讯检测
-                                DataTable.Rows[i][3] = "正在检测...";
+                                this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][3] = "正在检测..."));
                                 //开始发送
                                 string strMsg = DataTable.Rows[i]["域名列表"].ToString();
                                 Console.WriteLine(strMsg);
@@ -370,10 +373,13 @@ namespace elverio
                                 {
                                     //返回值为接收的字节数
                                     length = sockClient.Receive(arrRecMsg);
+                                    if (length == 0) throw new SocketException((int)SocketError.Disconnecting); //服务器关闭了连接
                                 }
                                 catch (SocketException ex)
                                 {
                                     Console.WriteLine("异常；" + ex.Message);
+                                    运行锁 = false;
+                                    this.Dispatcher.Invoke(new Action(() => 开始检测.Content = "开始检测"));
                                     return;
                                 }
                                 Console.WriteLine((int)arrRecMsg[0]);
@@ -385,13 +391,13 @@ namespace elverio
                                     switch (Convert.ToInt32(strRecMsg))
                                     {
                                         case 0:
-                                            DataTable.Rows[i][3] = "正常";
+                                            this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][3] = "正常"));
                                             break;
                                         case 1:
-                                            DataTable.Rows[i][3] = "已报毒";
+                                            this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][3] = "已报毒"));
                                             break;
                                         case 2:
-                                            DataTable.Rows[i][3] = "非官方";
+                                            this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][3] = "非官方"));
                                             break;
                                         default:
                                             break;

@@ -117,7 +117,8 @@ namespace elverio
                 Run run = new Run("您是未注册用户 每天只能查询100条");
                 run.Foreground = Brushes.White;
                 paragraph.Inlines.Add(run);
-                RichTextBox.Document.Blocks.Add(paragraph);
+                if (!RichTextBox.Document.Blocks.Contains(paragraph))
+                    RichTextBox.Document.Blocks.Add(paragraph);
             }
             paragraph1.Inlines.Clear();
             Run run1 = new Run("已备案（");
@@ -138,7 +139,8 @@ namespace elverio
             Run run6 = new Run(")");
             run6.Foreground = Brushes.Blue;
             paragraph1.Inlines.Add(run6);
-            RichTextBox1.Document.Blocks.Add(paragraph1);
+            if (!RichTextBox1.Document.Blocks.Contains(paragraph1))
+                RichTextBox1.Document.Blocks.Add(paragraph1);
         }
         private void 批量导入域名_Click(object sender, RoutedEventArgs e)
         {
@@ -208,6 +210,7 @@ namespace elverio
                         }
                     };
                 };
+                sr.Close();
 
 
             }
@@ -277,28 +280,32 @@ namespace elverio
                          }
                          JObject json = JsonConvert.DeserializeObject(json1) as JObject;
                          var As = ((JValue)json["code"]["status"]).ToString();
-                         if (As == "1")
+                         // 列表视图绑定着表格 导出读着列表 都在UI线程中改
+                         Dispatcher.Invoke(new Action(() =>
                          {
-                             var as1 = ((JValue)json["code"]["info"]["lx"]).ToString();
-                             if (as1 == "1")
+                             if (As == "1")
                              {
-                                 _个人备案列表.Add(shuj);
+                                 var as1 = ((JValue)json["code"]["info"]["lx"]).ToString();
+                                 if (as1 == "1")
+                                 {
+                                     _个人备案列表.Add(shuj);
+                                 }
+                                 else
+                                 {
+                                     _企业备案列表.Add(shuj);
+                                 }
+                            
+                                 DataTable.Rows[i][2] = ((JValue)json["code"]["info"]["icpmc"]).ToString();
+                                 DataTable.Rows[i][3] = ((JValue)json["code"]["info"]["lx"]).ToString().Replace("1", "个人").Replace("2", "企业").Replace("3", "事业单位").Replace("4", "政府机关").Replace("5", "社会团体").Replace("6", "其他");
+                                 DataTable.Rows[i][4] = "";
+                                 DataTable.Rows[i][5] = ((JValue)json["code"]["info"]["icp"]).ToString();
                              }
                              else
                              {
-                                 _企业备案列表.Add(shuj);
+                                 DataTable.Rows[i][5] = "未备案";
+                                 _未备案列表.Add(shuj);
                              }
-                            
-                             DataTable.Rows[i][2] = ((JValue)json["code"]["info"]["icpmc"]).ToString();
-                             DataTable.Rows[i][3] = ((JValue)json["code"]["info"]["lx"]).ToString().Replace("1", "个人").Replace("2", "企业").Replace("3", "事业单位").Replace("4", "政府机关").Replace("5", "社会团体").Replace("6", "其他");
-                             DataTable.Rows[i][4] = "";
-                             DataTable.Rows[i][5] = ((JValue)json["code"]["info"]["icp"]).ToString();
-                         }
-                         else
-                         {
-                             DataTable.Rows[i][5] = "未备案";
-                             _未备案列表.Add(shuj);
-                         }
+                         }));
                         
                          // 在UI线程中更新结果
                          Action action = Bind;
@@ -437,6 +444,7 @@ namespace elverio
                                 }
                             };
                         };
+                        sr.Close();
 
 
                     }

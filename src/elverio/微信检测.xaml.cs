@@ -122,7 +122,8 @@ namespace elverio
                
                 paragraph.Inlines.Clear();
                 paragraph.Inlines.Add(new Run() { Text = "您是未注册用户 每天只能查询100条", Foreground = Brushes.White });
-                RichTextBox.Document.Blocks.Add(paragraph);
+                if (!RichTextBox.Document.Blocks.Contains(paragraph))
+                    RichTextBox.Document.Blocks.Add(paragraph);
             }
            
             paragraph1.Inlines.Clear();
@@ -132,7 +133,8 @@ namespace elverio
             paragraph1.Inlines.Add(new Run() { Text = "      已拦截（", Foreground = Brushes.Blue });
             paragraph1.Inlines.Add(new Run() { Text = _已拦截.Count.ToString(), Foreground = Brushes.Red });
             paragraph1.Inlines.Add(new Run() { Text = ")", Foreground = Brushes.Blue });
-            RichTextBox1.Document.Blocks.Add(paragraph1);
+            if (!RichTextBox1.Document.Blocks.Contains(paragraph1))
+                RichTextBox1.Document.Blocks.Add(paragraph1);
         }
         private void 导出未拦截的_Click(object sender, RoutedEventArgs e)
         {
@@ -257,6 +259,7 @@ namespace elverio
                                 break;
                             }
                         }
+                        _reader.Close();
                     }
                     listView1.ItemsSource = DataTable.DefaultView;
                     break;
@@ -365,15 +368,19 @@ namespace elverio
                             JObject jo = JsonConvert.DeserializeObject(value) as JObject;
                             var text = jo["Text"].ToString();
 
-                            DataTable.Rows[i][2] = text;
-                            if (text == "正常")
+                            // 列表视图绑定着表格 导出读着列表 都在UI线程中改
+                            this.Dispatcher.Invoke(new Action(() =>
                             {
-                                _未拦截.Add(ss);
-                            }
-                            if (text == "屏蔽")
-                            {
-                                _已拦截.Add(ss);
-                            }
+                                DataTable.Rows[i][2] = text;
+                                if (text == "正常")
+                                {
+                                    _未拦截.Add(ss);
+                                }
+                                if (text == "屏蔽")
+                                {
+                                    _已拦截.Add(ss);
+                                }
+                            }));
                             Action action;
                             action = Bind;
                             this.Dispatcher.Invoke(action);

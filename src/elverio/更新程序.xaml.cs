@@ -76,7 +76,7 @@ namespace elverio
             else
             {
                 Process p = new Process();
-                p.StartInfo.FileName = "UpdateFileClient.exe";
+                p.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + "UpdateFileClient.exe";
                 p.Start();
                 this.Close();
             }

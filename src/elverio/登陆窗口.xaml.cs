@@ -73,6 +73,7 @@ namespace elverio
                 Global.Key = GetMd5Hash(Name + Pass);
 
                 var re = client.GetUser(Name);
+                client.Close();
 
                 Global.用户名 = re.Tables[0].Rows[0]["账号"].ToString();
                 Global.到期时间 = re.Tables[0].Rows[0]["到期时间"].ToString();
@@ -86,6 +87,7 @@ namespace elverio
             }
             else
             {
+                client.Close();
                 MessageBox.Show("登陆失败");
             }
         }

@@ -206,6 +206,7 @@ namespace elverio
                                 break;
                             }
                         }
+                        br.Close();
 
 
 
@@ -307,6 +308,8 @@ namespace elverio
             catch (SocketException ex)
             {
                 MessageBox.Show("无法与服务器建立连接" + ex, "域名拦截检测 系统提示");
+                运行锁 = false;
+                开始检测.Content = "开始检测";
                 return;
             }
 
@@ -338,7 +341,7 @@ namespace elverio
                     }
 
                     string 所要请求的网址 = DataTable.Rows[i]["域名列表"].ToString();
-                    DataTable.Rows[i][2] = "开始检测";
+                    this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = "开始检测"));
                     byte[] buffer = Encoding.UTF8.GetBytes(所要请求的网址);
                     byte[] Buffer = new byte[buffer.Length + 1];
                     Buffer[0] = (byte)0;
@@ -350,10 +353,13 @@ namespace elverio
                     try
                     {
                         receiveNumber = sockClient.Receive(result);
+                        if (receiveNumber == 0) throw new SocketException((int)SocketError.Disconnecting); //服务器关闭了连接
                     }
                     catch (SocketException ex)
                     {
                         Console.WriteLine("异常；" + ex.Message);
+                        运行锁 = false;
+                        this.Dispatcher.Invoke(new Action(() => 开始检测.Content = "开始检测"));
                         return;
                     }
                     Console.WriteLine((int)result[0]);
@@ -367,10 +373,10 @@ namespace elverio
                         switch (a)
                         {
                             case 3:
-                                DataTable.Rows[i][2] = "大V";
+                                this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = "大V"));
                                 break;
                             default:
-                                DataTable.Rows[i][2] = "无";
+                                this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = "无"));
 
                                 break;
 
@@ -378,7 +384,7 @@ namespace elverio
 
                     }
 
-                    DataTable.Rows[i][3] = "开始检测";
+                    this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][3] = "开始检测"));
                     HttpHelper http = new HttpHelper();
                     HttpItem item = new HttpItem()
                     {
@@ -404,11 +410,11 @@ namespace elverio
 
                     if (html.Contains("主体识别码"))
                     {
-                        DataTable.Rows[i][3] = "V认证";
+                        this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][3] = "V认证"));
                     }
                     else
                     {
-                        DataTable.Rows[i][3] = "无";
+                        this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][3] = "无"));
                     }
 
              
@@ -444,11 +450,11 @@ namespace elverio
                     if (status == "1")
                     {
                         string lx = jo["code"]["info"]["lx"].ToString();
-                        DataTable.Rows[i][4] = lx.Replace("1", "个人").Replace("2", "企业").Replace("3", "3事业单位").Replace("4", "4政府机关").Replace("5", "5社会团体").Replace("6", "其他");
+                        this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][4] = lx.Replace("1", "个人").Replace("2", "企业").Replace("3", "3事业单位").Replace("4", "4政府机关").Replace("5", "5社会团体").Replace("6", "其他")));
                     }
                     else
                     {
-                        DataTable.Rows[i][4] = "未备案";
+                        this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][4] = "未备案"));
                     }
                 }
                 运行锁 = false;
@@ -529,7 +535,7 @@ namespace elverio
                     row[1] = obj["domainName"].ToString();
                     row[5] = obj["endDate"].ToString();
                     row[6] = "万网";
-                    DataTable.Rows.Add(row);
+                    this.Dispatcher.Invoke(new Action(() => DataTable.Rows.Add(row)));
                    
                 }
 
@@ -569,7 +575,7 @@ namespace elverio
                     row[0] = "未备注";
                     row[1] = match.Value.ToString().Replace("<input value=\"", "").Replace("\"", "");
                     row[6] = "聚名网";
-                    DataTable.Rows.Add(row);
+                    this.Dispatcher.Invoke(new Action(() => DataTable.Rows.Add(row)));
 
 
 
