@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using System.Data;
 using System.Linq;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
