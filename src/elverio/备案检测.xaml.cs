@@ -279,13 +279,13 @@ namespace elverio
                              return;
                          }
                          JObject json = JsonConvert.DeserializeObject(json1) as JObject;
-                         var As = ((JValue)json["code"]["status"]).ToString();
+                         var As = json["code"]["status"].ToString();
                          // 列表视图绑定着表格 导出读着列表 都在UI线程中改
                          Dispatcher.Invoke(new Action(() =>
                          {
                              if (As == "1")
                              {
-                                 var as1 = ((JValue)json["code"]["info"]["lx"]).ToString();
+                                 var as1 = json["code"]["info"]["lx"].ToString();
                                  if (as1 == "1")
                                  {
                                      _个人备案列表.Add(shuj);
@@ -295,10 +295,10 @@ namespace elverio
                                      _企业备案列表.Add(shuj);
                                  }
                             
-                                 DataTable.Rows[i][2] = ((JValue)json["code"]["info"]["icpmc"]).ToString();
-                                 DataTable.Rows[i][3] = ((JValue)json["code"]["info"]["lx"]).ToString().Replace("1", "个人").Replace("2", "企业").Replace("3", "事业单位").Replace("4", "政府机关").Replace("5", "社会团体").Replace("6", "其他");
+                                 DataTable.Rows[i][2] = json["code"]["info"]["icpmc"].ToString();
+                                 DataTable.Rows[i][3] = json["code"]["info"]["lx"].ToString().Replace("1", "个人").Replace("2", "企业").Replace("3", "事业单位").Replace("4", "政府机关").Replace("5", "社会团体").Replace("6", "其他");
                                  DataTable.Rows[i][4] = "";
-                                 DataTable.Rows[i][5] = ((JValue)json["code"]["info"]["icp"]).ToString();
+                                 DataTable.Rows[i][5] = json["code"]["info"]["icp"].ToString();
                              }
                              else
                              {

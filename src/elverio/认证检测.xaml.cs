@@ -344,7 +344,7 @@ namespace elverio
                     this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = "开始检测"));
                     byte[] buffer = Encoding.UTF8.GetBytes(所要请求的网址);
                     byte[] Buffer = new byte[buffer.Length + 1];
-                    Buffer[0] = (byte)0;
+                    Buffer[0] = 0;
                     System.Buffer.BlockCopy(buffer, 0, Buffer, 1, buffer.Length);
                     sockClient.Send(Buffer);
 
