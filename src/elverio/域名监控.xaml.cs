@@ -175,9 +175,8 @@ namespace elverio
                     o.DefaultExt = ".txt";
                     o.Filter = "txt file|*.txt";
                     //打开对话框
-                    bool? mmb = o.ShowDialog();
                     //文件选择成功---true
-                    if (mmb == true)
+                    if (o.ShowDialog() == true)
                     {
                         //拿到选取的txt文件的路径
                         string filepath = o.FileName.ToString();

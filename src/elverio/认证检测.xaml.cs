@@ -174,8 +174,7 @@ namespace elverio
                     openFileDialog.DefaultExt = ".txt";
                     openFileDialog.Filter = "txt file|*.txt";
 
-                    var r = openFileDialog.ShowDialog();
-                    if (r == true)
+                    if (openFileDialog.ShowDialog() == true)
                     {
                         string path = openFileDialog.FileName.ToString();
 
@@ -369,8 +368,7 @@ namespace elverio
 
                         string str = System.Text.Encoding.UTF8.GetString(result, 1, receiveNumber - 1);
                         Console.WriteLine(str);
-                        var a = Convert.ToInt32(str);
-                        switch (a)
+                        switch (Convert.ToInt32(str))
                         {
                             case 3:
                                 this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = "大V"));
