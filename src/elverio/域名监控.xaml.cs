@@ -105,8 +105,8 @@ namespace elverio
                     Hide();
                     break;
                 case "备案检测":
-                    备案检测 备案检测s = new 备案检测();
-                    备案检测s.Show();
+                    备案检测 备案检测 = new 备案检测();
+                    备案检测.Show();
                     Hide();
                     break;
                 case "微信检测":
@@ -344,8 +344,8 @@ namespace elverio
                                     this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = "正在检测..."));
                                     string url = DataTable.Rows[i]["域名列表"].ToString();
                                     string str = client.WX(Global.Key, "http://" + url);
-                                    JObject stu = JsonConvert.DeserializeObject(str) as JObject;
-                                    string txt = stu["Text"].ToString();
+                                    JObject jo = JsonConvert.DeserializeObject(str) as JObject;
+                                    string txt = jo["Text"].ToString();
                                     this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = txt));
                                 }
 

@@ -279,14 +279,14 @@ namespace elverio
                              return;
                          }
                          JObject json = JsonConvert.DeserializeObject(json1) as JObject;
-                         var As = json["code"]["status"].ToString();
+                         var status = json["code"]["status"].ToString();
                          // 列表视图绑定着表格 导出读着列表 都在UI线程中改
                          Dispatcher.Invoke(new Action(() =>
                          {
-                             if (As == "1")
+                             if (status == "1")
                              {
-                                 var as1 = json["code"]["info"]["lx"].ToString();
-                                 if (as1 == "1")
+                                 var lx = json["code"]["info"]["lx"].ToString();
+                                 if (lx == "1")
                                  {
                                      _个人备案列表.Add(shuj);
                                  }

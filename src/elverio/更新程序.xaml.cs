@@ -21,7 +21,7 @@ namespace elverio
             lblState.Content = "请选择操作方式...";
             this.richTextBox1.AppendText(releaseNote);
             btnNextShow.Visibility = isMustUpdate;
-            btnNextShow.Click += (e, i) =>
+            btnNextShow.Click += (sender, e) =>
             {
                 if (NextShowEvent != null)
                 {
@@ -30,7 +30,7 @@ namespace elverio
 
                 }
             };
-            btnUpdate.Click += (e, i) =>
+            btnUpdate.Click += (sender, e) =>
             {
                 lblState.Content = "正在下载更新文件：";
                 btnUpdate.IsEnabled = false;

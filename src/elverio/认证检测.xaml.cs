@@ -297,12 +297,12 @@ namespace elverio
                 return;
             }
 
-            IPEndPoint pint = new IPEndPoint(IPAddress.Parse(Global.服务器), 88);
+            IPEndPoint ip = new IPEndPoint(IPAddress.Parse(Global.服务器), 88);
             Socket sockClient = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
             try
             {
-                sockClient.Connect(pint);
+                sockClient.Connect(ip);
             }
             catch (SocketException ex)
             {
@@ -342,10 +342,10 @@ namespace elverio
                     string 所要请求的网址 = DataTable.Rows[i]["域名列表"].ToString();
                     this.Dispatcher.Invoke(new Action(() => DataTable.Rows[i][2] = "开始检测"));
                     byte[] buffer = Encoding.UTF8.GetBytes(所要请求的网址);
-                    byte[] Buffer = new byte[buffer.Length + 1];
-                    Buffer[0] = 0;
-                    System.Buffer.BlockCopy(buffer, 0, Buffer, 1, buffer.Length);
-                    sockClient.Send(Buffer);
+                    byte[] SendData = new byte[buffer.Length + 1];
+                    SendData[0] = 0;
+                    System.Buffer.BlockCopy(buffer, 0, SendData, 1, buffer.Length);
+                    sockClient.Send(SendData);
 
                     byte[] result = new byte[1024 * 1024 * 2];
                     int receiveNumber = -1;
